@@ -35,7 +35,7 @@ namespace Fillwords.Controllers.Dialogs
         /// Each Show method casts the prefab's BaseDialogController to the expected subclass, so
         /// every prefab must carry the matching component or the cast throws.
         /// </summary>
-        public InfoDialogController ShowInfoDialog(string title, string message, Action onCloseDelegate)
+        public InfoDialogController ShowInfoDialog(string title, string message, Action onCloseDelegate = null)
         {
             InfoDialogController infoDialogController = (InfoDialogController)ShowDialog(InfoDialogPrefab);
             infoDialogController.SetupDialog(title, message, onCloseDelegate);

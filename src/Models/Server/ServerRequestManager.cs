@@ -12,7 +12,8 @@ namespace Fillwords.Models.Server
     {
         private List<BaseRequest> _sessionRequestsQueue = new List<BaseRequest>();
 
-        private static readonly string ServerUri = "http://accounts.belreza.com:8080/api";
+        // The environment variable FILLWORDS_SERVER points the game at another server.
+        private static string ServerUri => Environment.GetEnvironmentVariable("FILLWORDS_SERVER") ?? "http://accounts.belreza.com:8080/api";
         private static readonly string Version = "v1.0";
         private static readonly string GameId = "YOUR_GAME_ID";
 

@@ -15,6 +15,10 @@ namespace Fillwords.Views.Hints
             _text = GetComponent<Text>();
         }
 
+        private void OnEnable() {
+            UpdateHintsAmount();
+        }
+
         public void UpdateHintsAmount() {
             // With no key set, the label shows the bare count.
             if (string.IsNullOrEmpty(localizedStringKey)) {

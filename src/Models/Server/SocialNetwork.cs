@@ -1,0 +1,8 @@
+namespace Fillwords.Models.Server
+{
+    public enum SocialNetwork
+    {
+        Facebook,
+        GooglePlay
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fillwords.Utils.Share
+{
+    public interface IShareImageInterface
+    {
+        void ShareImage(byte[] image, string shareText, string shareLink, string subject);
+    }
+}
