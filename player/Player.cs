@@ -61,7 +61,7 @@ namespace FillwordsPlayer
             switch (words[0])
             {
                 case "click":
-                    var button = Find<Button>(words[1]);
+                    var button = words.Length > 2 ? FindAll<Button>(words[1]).ElementAtOrDefault(int.Parse(words[2])) : Find<Button>(words[1]);
                     if (button == null)
                     {
                         return "no active button " + words[1];
@@ -97,7 +97,7 @@ namespace FillwordsPlayer
                     PlayerLoop.RunFrames(float.Parse(words[1], CultureInfo.InvariantCulture));
                     return null;
                 default:
-                    return "commands: click NAME, toggle NAME on|off, trace R,C R,C ..., drag NAME DX DY, back, wait S, quit";
+                    return "commands: click NAME [INDEX], toggle NAME on|off, trace R,C R,C ..., drag NAME DX DY, back, wait S, quit";
             }
         }
 
@@ -131,15 +131,20 @@ namespace FillwordsPlayer
         /// <summary>The topmost (last in hierarchy order) active object named NAME, or whose path ends with it.</summary>
         public T Find<T>(string name) where T : class
         {
-            T found = null;
+            return FindAll<T>(name).LastOrDefault();
+        }
+
+        /// <summary>The active objects named NAME, or whose path ends with it, in hierarchy order.</summary>
+        public IEnumerable<T> FindAll<T>(string name) where T : class
+        {
             foreach (var gameObject in PlayerLoop.SceneObjects())
             {
-                if (gameObject.activeInHierarchy && (gameObject.name == name || PathOf(gameObject).EndsWith("/" + name)))
+                var found = gameObject.GetComponent<T>();
+                if (found != null && gameObject.activeInHierarchy && (gameObject.name == name || PathOf(gameObject).EndsWith("/" + name)))
                 {
-                    found = gameObject.GetComponent<T>() ?? found;
+                    yield return found;
                 }
             }
-            return found;
         }
 
         private IEnumerable<CharacterCellController> BoardCells()

@@ -210,6 +210,7 @@ namespace FillwordsPlayer
             pool.characterCellPrefab = BuildCharacterCell();
             board.currentWordText = Label("CurrentWordText", game.boardView.transform);
             board.tutorialCursor = Node("TutorialCursor", game.boardView.transform, false).GetComponent<RectTransform>();
+            Label("Hand", board.tutorialCursor).text = "☝";
 
             game.footerView = Add<CanvasGroup>("Footer", view.transform);
             var hintButton = Add<HintButtonView>("HintButton", game.footerView.transform);
@@ -226,6 +227,7 @@ namespace FillwordsPlayer
             game.askFriendsButton = Button("AskFriendsButton", game.footerView.transform, game, nameof(GameController.OnAskFriendsClick),
                 "Game.AskFriends").GetComponent<RectTransform>();
             game.hintTutorialCursorView = Add<TutorialCursorView>("HintTutorialCursor", game.footerView.transform);
+            Label("Hand", game.hintTutorialCursorView.transform).text = "☝";
             return view;
         }
 
