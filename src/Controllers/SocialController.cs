@@ -156,6 +156,8 @@ namespace Fillwords.Controllers
                 if (session != null)
                 {
                     // The account has a profile already: the game now uses it and takes its state.
+                    // That profile had its login bonus when the account was linked.
+                    PlayerSettings.Instance.IsReceiveSocialLoginBonus = true;
                     PlayerSettings.Instance.LoadAndRestorePlayerSettings(onSuccess, onFailure);
                 }
                 else
