@@ -34,7 +34,11 @@ namespace Fillwords.Controllers
             }
             if (gameView.activeSelf)
             {
-                GameController.Instance.OnMainMenuClick();
+                // Only while the menu button is there: not while a finished level's board is gone.
+                if (GameController.Instance.headerView.gameObject.activeSelf)
+                {
+                    GameController.Instance.OnMainMenuClick();
+                }
             }
             else if (selectPackView.activeSelf)
             {

@@ -14,8 +14,20 @@ namespace Fillwords.Views
         public Image iconImage;
         public Text titleText;
 
+        private int _packId = -1;
+
+        // The title is read again each time the arc shows the logo, so it follows the language.
+        private void OnEnable()
+        {
+            if (_packId >= 0)
+            {
+                titleText.text = Singleton<PacksInfo>.Instance.PackTitle(_packId);
+            }
+        }
+
         public void UpdateView(int packId)
         {
+            _packId = packId;
             UpdateView(Singleton<PacksInfo>.Instance.packColors[packId], Singleton<PacksInfo>.Instance.packIconSprites[packId]);
             titleText.text = Singleton<PacksInfo>.Instance.PackTitle(packId);
         }

@@ -139,7 +139,7 @@ namespace Fillwords.Views
                     {
                         playersInfoList[i].score += Random.Range(0, Mathf.RoundToInt(3f * passedHours * playersInfoList[i].score / 100f));
 
-                        if (playersInfoList[i].score > totalScore)
+                        if (playersInfoList[i].score >= totalScore)
                         {
                             playersInfoList.RemoveAt(i);
                         }
@@ -179,6 +179,11 @@ namespace Fillwords.Views
                 _playerProfilePinViews.Add(playerProfilePinViewRect);
 
                 IntVector2 playerLevelInfo = Singleton<PacksInfo>.Instance.ScoreToLevelInfo(playerInfo.score);
+                if (playerLevelInfo.x < 0)
+                {
+                    // A finished game's score is past the last pack: the pin stands at the arc's end.
+                    playerLevelInfo = new IntVector2(_packsInfo.PacksCount - 1, _packsInfo.packLevelsCount[_packsInfo.PacksCount - 1]);
+                }
 
                 float playerProgress = segmentAngle * playerLevelInfo.x + segmentAngle * Mathf.Min(1f, 1f * playerLevelInfo.y / Singleton<PacksInfo>.Instance.packLevelsCount[playerLevelInfo.x]);
                 _playerProfilePinProgress.Add(playerProgress);

@@ -81,6 +81,7 @@ namespace Fillwords.Controllers.Dialogs
             {
                 localizableTexts[i].UpdateText();
             }
+            PurchasesController.UpdateAllHintsAmountText();
 
             Singleton<MainMenuController>.Instance.UpdatePackProgressView();
             Singleton<MainMenuController>.Instance.gameProgressArcView.UpdatePlayerInfos();
