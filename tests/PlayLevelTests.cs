@@ -1,4 +1,5 @@
 using System.IO;
+using Fillwords.Controllers;
 using Fillwords.Models;
 using Xunit;
 
@@ -44,6 +45,7 @@ namespace Fillwords.Tests
 
             game.Run("trace 0,0 1,0 2,0");
             Assert.DoesNotContain("InfoDialog", game.Screen);
+            Assert.Equal(1.1f, SoundController.Instance.selectCharacterAudioSource.pitch, 3);
             game.Run("trace 0,0 1,0 2,0");
             Assert.Contains("InfoDialog(Clone)/Content/Message: The word TAC is not hidden on this board.", game.Screen);
             game.Run("click OkButton");

@@ -20,34 +20,19 @@ namespace FillwordsServer
                 return 2;
             }
 
-            // Runs until Ctrl+C or until standard input is closed.
+            // Runs until Ctrl+C or until the process is told to end.
             var done = new ManualResetEventSlim(false);
             Console.CancelKeyPress += (sender, e) =>
             {
                 e.Cancel = true;
                 done.Set();
             };
+            AppDomain.CurrentDomain.ProcessExit += (sender, e) => done.Set();
 
             using (var server = new GameServer(port))
             {
                 server.Start();
                 Console.WriteLine(server.BaseUri);
-
-                var stdinWatcher = new Thread(() =>
-                {
-                    try
-                    {
-                        while (Console.In.ReadLine() != null)
-                        {
-                        }
-                    }
-                    catch (Exception)
-                    {
-                    }
-                    done.Set();
-                });
-                stdinWatcher.IsBackground = true;
-                stdinWatcher.Start();
 
                 done.Wait();
             }
