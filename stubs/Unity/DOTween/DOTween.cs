@@ -161,12 +161,6 @@ namespace DG.Tweening
             return this;
         }
 
-        public Sequence AppendInterval(float interval)
-        {
-            duration += interval;
-            return this;
-        }
-
         internal override void Startup()
         {
         }
@@ -229,8 +223,6 @@ namespace DG.Tweening
         {
             _tweens.Clear();
         }
-
-        public static int TotalPlayingTweens() { return _tweens.Count; }
 
         internal static T Register<T>(T tween) where T : Tween
         {

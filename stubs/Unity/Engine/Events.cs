@@ -33,12 +33,6 @@ namespace UnityEngine.Events
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = true });
         }
 
-        public int GetPersistentEventCount() { return persistentCalls.Count; }
-
-        public string GetPersistentMethodName(int index) { return persistentCalls[index].methodName; }
-
-        public Object GetPersistentTarget(int index) { return persistentCalls[index].target; }
-
         /// <summary>A copy whose persistent targets are mapped; listeners added in code are not copied.</summary>
         internal UnityEventBase CloneWith(Func<Object, Object> map)
         {

@@ -315,11 +315,6 @@ namespace UnityEngine
         {
             return PlayerLoop.StartCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            PlayerLoop.StopCoroutines(this);
-        }
     }
 
     /// <summary>Positions add up along the parents; scale and rotation stay local, as nothing is drawn.</summary>
@@ -337,10 +332,6 @@ namespace UnityEngine
             get { return _parent; }
             set { SetParent(value, true); }
         }
-
-        public int childCount { get { return children.Count; } }
-
-        public Transform GetChild(int index) { return children[index]; }
 
         public Vector3 position
         {
@@ -389,11 +380,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetSiblingIndex()
-        {
-            return _parent == null ? 0 : _parent.children.IndexOf(this);
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (_parent != null)
@@ -406,18 +392,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public Transform Find(string childName)
-        {
-            foreach (var child in children)
-            {
-                if (child.name == childName)
-                {
-                    return child;
-                }
-            }
-            return null;
-        }
     }
 
     public class RectTransform : Transform

@@ -103,7 +103,6 @@ namespace UnityEngine
         private class Store
         {
             public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -127,18 +126,9 @@ namespace UnityEngine
         }
 
         public static int GetInt(string key, int defaultValue = 0) { return Values.ints.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return Values.floats.TryGetValue(key, out var v) ? v : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.strings.TryGetValue(key, out var v) ? v : defaultValue; }
         public static void SetInt(string key, int value) { Values.ints[key] = value; }
-        public static void SetFloat(string key, float value) { Values.floats[key] = value; }
         public static void SetString(string key, string value) { Values.strings[key] = value; }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ints.ContainsKey(key) || Values.floats.ContainsKey(key) || Values.strings.ContainsKey(key);
-        }
-
-        public static void DeleteAll() { _store = new Store(); }
 
         public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
     }
@@ -422,12 +412,5 @@ namespace UnityEngine.Assertions
 {
     public static class Assert
     {
-        public static void IsNotNull(object value)
-        {
-            if (value == null)
-            {
-                throw new Exception("Assertion failed: value is null");
-            }
-        }
     }
 }

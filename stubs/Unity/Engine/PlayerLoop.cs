@@ -331,11 +331,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            _coroutines.RemoveAll(c => c.owner == owner);
-        }
-
         /// <summary>Runs the coroutine until its next yield; a yielded enumerator runs nested.</summary>
         private static void Step(Coroutine coroutine)
         {

@@ -27,8 +27,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -49,7 +47,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = string.Empty;
-        public int fontSize = 14;
         public int resizeTextMaxSize = 40;
     }
 
@@ -61,8 +58,6 @@ namespace UnityEngine.UI
 
     public class Selectable : Behaviour
     {
-        public bool interactable = true;
-
         public Image image { get { return GetComponent<Image>(); } }
     }
 
