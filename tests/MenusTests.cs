@@ -305,8 +305,8 @@ namespace Fillwords.Tests
             game.Run("click DailyLevelButton");
             game.Run("click OkButton");
             game.CompleteLevel(-1, 0);
-            Assert.DoesNotContain("ReceiveHintsDialog", game.Run("back"));
-            Assert.Contains("Canvas/SelectPack/Title: Packs", game.Run("back"));
+            Assert.Contains("Canvas/MainMenu/PlayButton", game.Run("back"));
+            Assert.DoesNotContain("board:", game.Screen);
         }
     }
 }

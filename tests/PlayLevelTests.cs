@@ -156,6 +156,7 @@ namespace Fillwords.Tests
             game.Run("click AskFriendsButton");
             var png = File.ReadAllBytes(Path.Combine(game.DataPath, "share_screenshot.png"));
             Assert.Equal(new byte[] { 137, 80, 78, 71 }, png[..4]);
+            Assert.Contains("EXTRA_TEXT, Can you help me find the words in this puzzle? https://", game.Screen);
             Assert.Contains("log: Android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)", game.Screen);
         }
     }

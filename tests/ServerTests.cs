@@ -101,6 +101,14 @@ namespace Fillwords.Tests
             game.Run("click PlayButton");
             Assert.Contains("NewProgressionEvent(Start, level, pack_4, level_1)", game.Screen);
             Assert.Contains("HintButton/Badge/Count: 25", game.Screen);
+
+            // A finished game comes back as the last pack with all its levels done.
+            Save(session, "h;25;na;0;en;26;ru;2;de;0;fr;0;es;0;pt;0");
+            game = new Game(beforeStart: () => PlayerSettings.Instance.SessionCode = session);
+            game.Run("click PacksButton");
+            Assert.Equal(13, Regex.Matches(game.Screen, "Levels: 2/2").Count);
+            game.Run("click BackButton");
+            Assert.Contains("  E- T- Y- R- K-", game.Run("click PlayButton"));
         }
 
         [Fact]

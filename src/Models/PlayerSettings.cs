@@ -311,6 +311,13 @@ namespace Fillwords.Models
         public void UpdateProgress(int score, string localeName)
         {
             var levelInfo = Singleton<PacksInfo>.Instance.ScoreToLevelInfo(score);
+            // A score past the last pack stands for the last pack with all its levels done, as the
+            // finishing device keeps it; its active level then starts that pack again.
+            var lastPackId = Singleton<PacksInfo>.Instance.PacksCount - 1;
+            if (levelInfo.x < 0)
+            {
+                levelInfo = new IntVector2(lastPackId, Singleton<PacksInfo>.Instance.packLevelsCount[lastPackId]);
+            }
 
             // packLevelsCount must have an entry for every pack below levelInfo.x.
             for (var packId = 0; packId < levelInfo.x; packId++)
@@ -331,7 +338,7 @@ namespace Fillwords.Models
             PlayerPrefs.SetInt(UnlockedPackIdPropertyName + localeName, levelInfo.x);
             PlayerPrefs.SetInt(UnlockedLevelIdPropertyName + localeName + levelInfo.x, levelInfo.y);
             PlayerPrefs.SetInt(LastActivePackIdPropertyName + localeName, levelInfo.x);
-            PlayerPrefs.SetInt(LastActiveLevelIdPropertyName + localeName + levelInfo.x, levelInfo.y);
+            PlayerPrefs.SetInt(LastActiveLevelIdPropertyName + localeName + levelInfo.x, levelInfo.y % Singleton<PacksInfo>.Instance.packLevelsCount[levelInfo.x]);
         }
 
         public void SetLastActiveLevelId(int packId, int levelId)

@@ -20,16 +20,22 @@ namespace Fillwords.Controllers.Dialogs
             _onCloseDialogDelegate = onCloseDialogDelegate;
         }
 
-        /// <summary>
-        /// The callback runs before the close animation starts.
-        /// </summary>
         public void OnCloseButtonClick()
+        {
+            CloseDialog();
+        }
+
+        /// <summary>
+        /// The callback runs before the close animation starts, on every close path, not only the
+        /// close button.
+        /// </summary>
+        public override void CloseDialog()
         {
             if (_onCloseDialogDelegate != null)
             {
                 _onCloseDialogDelegate();
             }
-            CloseDialog();
+            base.CloseDialog();
         }
     }
 }
