@@ -147,7 +147,7 @@ namespace FillwordsPlayer
             }
         }
 
-        private IEnumerable<CharacterCellController> BoardCells()
+        public IEnumerable<CharacterCellController> BoardCells()
         {
             return UnityEngine.Object.FindObjectsOfType<CharacterCellController>();
         }

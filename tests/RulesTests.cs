@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using Fillwords.Controllers;
 using Fillwords.Models;
 using UnityEngine;
 using Xunit;
@@ -16,8 +15,7 @@ namespace Fillwords.Tests
         {
             var game = new Game(Game.NoServer);
             game.Run("click PlayButton");
-            var cells = game.Player.FindAll<CharacterCellController>("CharacterCell(Clone)")
-                .ToDictionary(cell => cell.Character);
+            var cells = game.Player.BoardCells().ToDictionary(cell => cell.Character);
             var path = new WordPath(2);
 
             Assert.True(path.AddCharacterCell(cells["w"]));

@@ -60,6 +60,16 @@ namespace Fillwords.Models
 		}
 		
 		/// <summary>
+		/// ScoreToLevelInfo, except that a score at or past the total stands for the last pack with
+		/// all its levels done, as a device that finished the game keeps it.
+		/// </summary>
+		public IntVector2 ScoreToReachedLevelInfo(int score)
+		{
+			var levelInfo = ScoreToLevelInfo(score);
+			return levelInfo.x < 0 ? new IntVector2(PacksCount - 1, packLevelsCount[PacksCount - 1]) : levelInfo;
+		}
+
+		/// <summary>
 		/// Inverse of ScoreToLevelInfo: [1, 5] with packs of 10 and 20 gives 10 + 5 = 15.
 		/// </summary>
 		public int LevelInfoToScore(IntVector2 levelInfo)

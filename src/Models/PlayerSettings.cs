@@ -310,14 +310,8 @@ namespace Fillwords.Models
         /// </summary>
         public void UpdateProgress(int score, string localeName)
         {
-            var levelInfo = Singleton<PacksInfo>.Instance.ScoreToLevelInfo(score);
-            // A score past the last pack stands for the last pack with all its levels done, as the
-            // finishing device keeps it; its active level then starts that pack again.
-            var lastPackId = Singleton<PacksInfo>.Instance.PacksCount - 1;
-            if (levelInfo.x < 0)
-            {
-                levelInfo = new IntVector2(lastPackId, Singleton<PacksInfo>.Instance.packLevelsCount[lastPackId]);
-            }
+            // A finished game's active level starts its last pack again.
+            var levelInfo = Singleton<PacksInfo>.Instance.ScoreToReachedLevelInfo(score);
 
             // packLevelsCount must have an entry for every pack below levelInfo.x.
             for (var packId = 0; packId < levelInfo.x; packId++)

@@ -178,12 +178,8 @@ namespace Fillwords.Views
 
                 _playerProfilePinViews.Add(playerProfilePinViewRect);
 
-                IntVector2 playerLevelInfo = Singleton<PacksInfo>.Instance.ScoreToLevelInfo(playerInfo.score);
-                if (playerLevelInfo.x < 0)
-                {
-                    // A finished game's score is past the last pack: the pin stands at the arc's end.
-                    playerLevelInfo = new IntVector2(_packsInfo.PacksCount - 1, _packsInfo.packLevelsCount[_packsInfo.PacksCount - 1]);
-                }
+                // A finished game's pin stands at the arc's end.
+                IntVector2 playerLevelInfo = Singleton<PacksInfo>.Instance.ScoreToReachedLevelInfo(playerInfo.score);
 
                 float playerProgress = segmentAngle * playerLevelInfo.x + segmentAngle * Mathf.Min(1f, 1f * playerLevelInfo.y / Singleton<PacksInfo>.Instance.packLevelsCount[playerLevelInfo.x]);
                 _playerProfilePinProgress.Add(playerProgress);
