@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Fillwords.Controllers;
 using Fillwords.Controllers.Dialogs;
@@ -251,11 +252,15 @@ namespace Fillwords.Tests
         [Fact]
         public void RateLaterWaitsADayWhileCancelEndsTheQuestion()
         {
+            var culture = CultureInfo.CurrentCulture;
             foreach (var button in new[] { "CancelButton", "LaterButton" })
             {
                 var game = AtPack(2);
                 game.Run("click PlayButton");
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 game.Run("click " + button);
+                // The device's regional settings change before the next check.
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
                 game.Run("click MenuButton");
                 game.Run("click PackItem(Clone) 2");
                 Assert.Contains("board:", game.Screen);
@@ -263,6 +268,7 @@ namespace Fillwords.Tests
                 Assert.Equal(button == "CancelButton", RateAppDialogController.IsRateAppShown);
             }
             Assert.InRange(RateAppDialogController.DelayRateAppDateTime, DateTime.UtcNow.AddHours(23), DateTime.UtcNow.AddHours(25));
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]

@@ -109,6 +109,31 @@ namespace Fillwords.Tests
             Assert.Equal(13, Regex.Matches(game.Screen, "Levels: 2/2").Count);
             game.Run("click BackButton");
             Assert.Contains("  E- T- Y- R- K-", game.Run("click PlayButton"));
+
+            // A restore while English is shown drops the board saved in Russian, where the
+            // restored level is another one.
+            game = new Game();
+            session = PlayerSettings.Instance.SessionCode;
+            foreach (var click in new[] { "SettingsButton", "LanguageButton", "ru", "CloseButton", "PlayButton", "OkButton" })
+            {
+                game.Run("click " + click);
+            }
+            game.CompleteLevel(0, 0, "ru");
+            game.CompleteLevel(0, 1, "ru");
+            game.Run("click OkButton");
+            game.TraceWord(1, 0, 0, "ru");
+            foreach (var click in new[] { "MenuButton", "BackButton", "SettingsButton", "LanguageButton", "en", "CloseButton" })
+            {
+                game.Run("click " + click);
+            }
+            Save(session, "h;10;na;0;en;0;ru;3;de;0;fr;0;es;0;pt;0");
+            game.Restart();
+            foreach (var click in new[] { "SettingsButton", "LanguageButton", "ru", "CloseButton", "PlayButton" })
+            {
+                game.Run("click " + click);
+            }
+            Assert.Contains("NewProgressionEvent(Start, level, pack_1, level_1)", game.Screen);
+            Assert.DoesNotMatch(@"\p{L}\d", game.Screen.Substring(game.Screen.IndexOf("board:")));
         }
 
         [Fact]

@@ -190,7 +190,7 @@ namespace Fillwords.Controllers
 
             // Shake: -5, +5, -5 then back to 0 degrees, about 0.35 seconds in all; the sequence
             // targets contentPanel, so ResetAnimations also stops it.
-            var sequence = DOTween.Sequence();
+            var sequence = DOTween.Sequence().SetTarget(contentPanel);
             sequence.Append(contentPanel.DORotate(new Vector3(0, 0, -5f), 0.1f));
             sequence.Append(contentPanel.DORotate(new Vector3(0, 0, 5f), 0.1f));
             sequence.Append(contentPanel.DORotate(new Vector3(0, 0, -5f), 0.1f));

@@ -81,7 +81,10 @@ namespace Fillwords.Controllers
 			// Time played is banked only on the newest unlocked level of a regular pack, so
 			// leaving mid-level still counts it.
 			if (_isScoringLevel && _packId >= 0)
+			{
 				PlayerSettings.Instance.PlayingLevelTime += (int) _playingLevelTime;
+				_playingLevelTime = 0f;
+			}
 		}
 
 		private void Update()

@@ -24,10 +24,12 @@ namespace Fillwords.Controllers
 
 		private RectTransform _packProgressViewRectTransform;
 		private Action _continueAction;
+		private float _packIconScale;
 
 		private void Awake()
 		{
 			_packProgressViewRectTransform = packProgressView.GetComponent<RectTransform>();
+			_packIconScale = packProgressView.packIconBackgroundImage.transform.localScale.x;
 			
 			continueButtonView.gameObject.SetActive(false);
 			
@@ -43,7 +45,8 @@ namespace Fillwords.Controllers
 			float backAnimationDuration = 0.2f, Action onMiddleAnimation = null, bool finalDialog = false)
 		{
 			packProgressView.SpawnColorSparks(finalDialog);
-			var packProgressViewScale = packProgressView.packIconBackgroundImage.transform.localScale.x;
+			// The resting scale, not the current one, which a pulse still running has enlarged.
+			var packProgressViewScale = _packIconScale;
 			packProgressView.packIconBackgroundImage.transform.DOScale(packProgressViewScale*1.3f,
 				directAnimationDuration).OnComplete(
 				() =>

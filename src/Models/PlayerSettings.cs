@@ -319,11 +319,11 @@ namespace Fillwords.Models
                 PlayerPrefs.SetInt(UnlockedLevelIdPropertyName + localeName + packId, Singleton<PacksInfo>.Instance.packLevelsCount[packId]);
             }
 
-            // Inclusive bound, so the reached pack's saved board is cleared too. SetBoardState
-            // uses the current locale, not localeName.
+            // Inclusive bound, so the reached pack's saved board is cleared too, in localeName.
             for (var packId = 0; packId <= levelInfo.x; packId++)
             {
-                SetBoardState(packId, string.Empty);
+                PlayerPrefs.SetString(BoardStatePropertyName + localeName + packId, string.Empty);
+                PlayerPrefs.Save();
             }
 
             // Plain writes rather than Max, so this can lower stored progress. No PlayerPrefs.Save

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Fillword.Utils;
 using UnityEngine;
 
@@ -22,13 +23,15 @@ namespace Fillwords.Controllers.Dialogs
         }
 
         /// <summary>
-        /// The value is stored with the local-culture ToString and read with DateTime.Parse; when
-        /// nothing is stored, the getter returns yesterday so the prompt counts as due.
+        /// The value is stored in the culture-independent round-trip form, so a change of the
+        /// device's regional settings still reads it; a value saved in the device's own format
+        /// is read as before. When nothing is stored, the getter returns yesterday so the prompt
+        /// counts as due.
         /// </summary>
         public static DateTime DelayRateAppDateTime
         {
             set {
-                PlayerPrefs.SetString(DelayRateAppPropertyName, value.ToString());
+                PlayerPrefs.SetString(DelayRateAppPropertyName, value.ToString("o", CultureInfo.InvariantCulture));
                 PlayerPrefs.Save();
             }
             get {
@@ -37,7 +40,9 @@ namespace Fillwords.Controllers.Dialogs
                 {
                     return DateTime.UtcNow.AddDays(-1);
                 }
-                return DateTime.Parse(delayRateAppDateTimeString);
+                DateTime delayRateAppDateTime;
+                return DateTime.TryParse(delayRateAppDateTimeString, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out delayRateAppDateTime)
+                    ? delayRateAppDateTime : DateTime.Parse(delayRateAppDateTimeString);
             }
         }
 

@@ -34,6 +34,7 @@ namespace Fillwords.Models.Server
                                                                },
                                                                result =>
                                                                {
+                                                                   var succeeded = false;
                                                                    try
                                                                    {
                                                                        var json = JSON.Parse(result);
@@ -45,6 +46,7 @@ namespace Fillwords.Models.Server
                                                                        // untouched.
                                                                        if (errorCode == UserNotLinkedErrorCode)
                                                                        {
+                                                                           succeeded = true;
                                                                            if (_onSuccess != null)
                                                                            {
                                                                                _onSuccess.Invoke(null);
@@ -81,6 +83,7 @@ namespace Fillwords.Models.Server
                                                                        // session requests right away.
                                                                        PlayerSettings.Instance.SessionCode = session;
 
+                                                                       succeeded = true;
                                                                        if (_onSuccess != null)
                                                                        {
                                                                            _onSuccess.Invoke(session);
@@ -91,7 +94,7 @@ namespace Fillwords.Models.Server
                                                                            onComplete.Invoke();
                                                                        }
                                                                    }
-                                                                   catch (Exception)
+                                                                   catch (Exception) when (!succeeded)
                                                                    {
                                                                        if (_onFailure != null)
                                                                        {

@@ -30,6 +30,7 @@ namespace Fillwords.Models.Server
                                                               },
                                                               result =>
                                                               {
+                                                                  var succeeded = false;
                                                                   try
                                                                   {
                                                                       var json = JSON.Parse(result);
@@ -57,6 +58,7 @@ namespace Fillwords.Models.Server
                                                                       // player as signed in.
                                                                       PlayerSettings.Instance.SessionCode = session;
 
+                                                                      succeeded = true;
                                                                       if (_onSuccess != null)
                                                                       {
                                                                           _onSuccess.Invoke(session);
@@ -67,7 +69,7 @@ namespace Fillwords.Models.Server
                                                                           onComplete.Invoke();
                                                                       }
                                                                   }
-                                                                  catch (Exception)
+                                                                  catch (Exception) when (!succeeded)
                                                                   {
                                                                       if (_onFailure != null)
                                                                       {

@@ -30,6 +30,7 @@ namespace Fillwords.Models.Server
                                                                },
                                                                result =>
                                                                {
+                                                                   var succeeded = false;
                                                                    try
                                                                    {
                                                                        var json = JSON.Parse(result);
@@ -52,11 +53,11 @@ namespace Fillwords.Models.Server
                                                                            return;
                                                                        }
 
+                                                                       succeeded = true;
                                                                        if (_onSuccess != null)
                                                                        {
-                                                                           // The "response" string is handed to GameState for
-                                                                           // parsing. A parse exception there lands in the
-                                                                           // catch and reports failure.
+                                                                           // The "response" string is handed to GameState,
+                                                                           // which reads a corrupt one as version -1.
                                                                            _onSuccess.Invoke(new GameState(json["response"].Value));
                                                                        }
 
@@ -65,7 +66,7 @@ namespace Fillwords.Models.Server
                                                                            onComplete.Invoke();
                                                                        }
                                                                    }
-                                                                   catch (Exception)
+                                                                   catch (Exception) when (!succeeded)
                                                                    {
                                                                        if (_onFailure != null)
                                                                        {

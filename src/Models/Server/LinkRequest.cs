@@ -35,6 +35,7 @@ namespace Fillwords.Models.Server
                                                                },
                                                                result =>
                                                                {
+                                                                   var succeeded = false;
                                                                    try
                                                                    {
                                                                        var json = JSON.Parse(result);
@@ -44,6 +45,7 @@ namespace Fillwords.Models.Server
                                                                        // set the local linked flag.
                                                                        if (errorCode == 0)
                                                                        {
+                                                                           succeeded = true;
                                                                            if (_onSuccess != null)
                                                                            {
                                                                                _onSuccess.Invoke();
@@ -67,7 +69,7 @@ namespace Fillwords.Models.Server
                                                                            }
                                                                        }
                                                                    }
-                                                                   catch (Exception)
+                                                                   catch (Exception) when (!succeeded)
                                                                    {
                                                                        if (_onFailure != null)
                                                                        {

@@ -24,6 +24,7 @@ namespace Fillwords.Models.Server
             var action = string.Format("{0}/score_count", LocalizationUtils.Instance.GetLocaleName());
             ServerRequestManager.Instance.DoRequest(action, "GET", new Dictionary<string, string>() { { "min_score", _minScore.ToString() } }, (result) =>
             {
+                var succeeded = false;
                 try
                 {
                     var parsed = JSON.Parse(result);
@@ -36,12 +37,13 @@ namespace Fillwords.Models.Server
                             onComplete();
                         return;
                     }
+                    succeeded = true;
                     if (_onSuccess != null)
                         _onSuccess(scoreCount);
                     if (onComplete != null)
                         onComplete();
                 }
-                catch (Exception e)
+                catch (Exception e) when (!succeeded)
                 {
                     if (_onFailure != null)
                         _onFailure();

@@ -41,6 +41,7 @@ namespace Fillwords.Models.Server
 
             ServerRequestManager.Instance.DoRequest(action, "GET", new Dictionary<string, string>() { { string.Empty, stringBuilder.ToString() } }, (result) =>
             {
+                var succeeded = false;
                 try
                 {
                     var parsed = JSON.Parse(result);
@@ -55,6 +56,7 @@ namespace Fillwords.Models.Server
                                 break;
                             playersList.Add(new PlayerInfo(idsArray[i]["id"].Value, idsArray[i]["score"].AsInt, false, 100));
                         }
+                        succeeded = true;
                         if (_onSuccess != null)
                             _onSuccess(playersList);
                         if (onComplete != null)
@@ -68,7 +70,7 @@ namespace Fillwords.Models.Server
                             onComplete();
                     }
                 }
-                catch (Exception e)
+                catch (Exception e) when (!succeeded)
                 {
                     if (_onFailure != null)
                         _onFailure();

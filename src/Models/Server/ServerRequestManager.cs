@@ -150,6 +150,7 @@ namespace Fillwords.Models.Server
                 if (onSuccess != null)
                     onSuccess(www.downloadHandler.text);
             }
+            www.Dispose();
         }
     }
 }

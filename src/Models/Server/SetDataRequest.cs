@@ -23,6 +23,7 @@ namespace Fillwords.Models.Server
         {
             ServerRequestManager.Instance.DoRequest("data", "POST", new Dictionary<string, string>() { { "scode", PlayerSettings.Instance.SessionCode }, { "data", _gameState.GetParametersString() } }, (result) =>
             {
+                var succeeded = false;
                 try
                 {
                     var parsed = JSON.Parse(result);
@@ -35,12 +36,13 @@ namespace Fillwords.Models.Server
                             onComplete();
                         return;
                     }
+                    succeeded = true;
                     if (_onSuccess != null)
                         _onSuccess();
                     if (onComplete != null)
                         onComplete();
                 }
-                catch (Exception e)
+                catch (Exception e) when (!succeeded)
                 {
                     if (_onFailure != null)
                         _onFailure();

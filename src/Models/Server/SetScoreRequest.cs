@@ -22,6 +22,7 @@ namespace Fillwords.Models.Server
             var score = PlayerSettings.Instance.CurrentScore(null);
             ServerRequestManager.Instance.DoRequest(action, "POST", new Dictionary<string, string>() { { "scode", PlayerSettings.Instance.SessionCode }, { "score", score.ToString() } }, (result) =>
             {
+                var succeeded = false;
                 try
                 {
                     var parsed = JSON.Parse(result);
@@ -34,12 +35,13 @@ namespace Fillwords.Models.Server
                             onComplete();
                         return;
                     }
+                    succeeded = true;
                     if (_onSuccess != null)
                         _onSuccess();
                     if (onComplete != null)
                         onComplete();
                 }
-                catch (Exception e)
+                catch (Exception e) when (!succeeded)
                 {
                     if (_onFailure != null)
                         _onFailure();

@@ -13,7 +13,7 @@ namespace Fillwords.Utils.Share
 		public void ShareImage(byte[] image, string shareText, string shareLink, string subject)
 		{
 			var path = Path.Combine(Application.persistentDataPath, "share_screenshot.png");
-			var file = new FileStream(path, FileMode.OpenOrCreate);
+			var file = new FileStream(path, FileMode.Create);
 			var binaryWriter = new BinaryWriter(file);
 			binaryWriter.Write(image);
 			binaryWriter.Close();

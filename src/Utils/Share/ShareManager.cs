@@ -62,6 +62,7 @@ namespace Fillwords.Utils.Share
                     LocalizedStringHelper.Instance.LocalizedString("Share.AskFriends.Text", string.Empty),
                     appLink,
                     LocalizedStringHelper.Instance.LocalizedString("Share.AskFriends.Subject", string.Empty));
+                Object.Destroy(screenshotTexture);
             }
         }
 

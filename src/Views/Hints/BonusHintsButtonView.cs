@@ -28,6 +28,7 @@ namespace Fillwords.Views.Hints
             if (!animated)
             {
                 UpdateBonusAmountTexts();
+                return;
             }
 
             transform.DOScale(1.3f, 0.15f).OnComplete(() =>

@@ -297,6 +297,12 @@ namespace DG.Tweening
             return tween;
         }
 
+        public static T SetTarget<T>(this T tween, object target) where T : Tween
+        {
+            tween.target = target;
+            return tween;
+        }
+
         public static T SetDelay<T>(this T tween, float delay) where T : Tween
         {
             tween.delay = delay;

@@ -11,7 +11,7 @@ namespace UnityEngine.Networking
         public string text { get; internal set; }
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
         private readonly HttpRequestMessage _request;
@@ -57,6 +57,11 @@ namespace UnityEngine.Networking
                 error = e.GetBaseException().Message;
             }
             return new AsyncOperation { isDone = true };
+        }
+
+        public void Dispose()
+        {
+            _request.Dispose();
         }
     }
 }
