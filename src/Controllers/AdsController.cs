@@ -21,7 +21,7 @@ namespace Fillwords.Controllers
         public bool testing, logging;
         
         // Private
-        private DateTime _lastViewedInterstitionAdTime = DateTime.MinValue;
+        private DateTime _lastViewedInterstitialAdTime = DateTime.MinValue;
         private int _interstitialAdLevelsDelay;
 
         public string androidAppKey = "YOUR_APPODEAL_APP_KEY";
@@ -70,7 +70,7 @@ namespace Fillwords.Controllers
         {
             // Within 30 seconds of the last shown interstitial, a forced request is treated as a
             // normal one. The level counter still counts down.
-            if ((DateTime.Now - _lastViewedInterstitionAdTime).TotalSeconds < 30)
+            if ((DateTime.Now - _lastViewedInterstitialAdTime).TotalSeconds < 30)
             {
                 force = false;
             }
@@ -93,7 +93,7 @@ namespace Fillwords.Controllers
                         Appodeal.show(Appodeal.INTERSTITIAL);
                         // The timestamp and a fresh delay are set only when an ad was actually
                         // shown.
-                        _lastViewedInterstitionAdTime = DateTime.Now;
+                        _lastViewedInterstitialAdTime = DateTime.Now;
                         _interstitialAdLevelsDelay = UnityEngine.Random.Range(interstitialAdLevelsDelayMin,
                             interstitialAdLevelsDelayMax + 1);
                     }

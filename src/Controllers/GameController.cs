@@ -356,9 +356,8 @@ namespace Fillwords.Controllers
 			if (!_board.IsInteractive)
 				return;
 
-			// Despite the name, this holds the level's score value, used as the level id in
-			// analytics.
-			int packId = Singleton<PacksInfo>.Instance.LevelInfoToScore(
+			// The level's score value serves as its id in analytics.
+			int levelScore = Singleton<PacksInfo>.Instance.LevelInfoToScore(
 				new IntVector2(_boardInfo.PackId, _boardInfo.LevelId));
 			
 			Singleton<SoundController>.Instance.PlayClickSound();
@@ -370,11 +369,11 @@ namespace Fillwords.Controllers
 			{
 				Singleton<PurchasesController>.Instance.OpenStore();
 				
-				Singleton<Analytics>.Instance.TrackEvent("click_hint_without_hints", "level_id", packId);
+				Singleton<Analytics>.Instance.TrackEvent("click_hint_without_hints", "level_id", levelScore);
 				return;
 			}
 
-			Singleton<Analytics>.Instance.TrackEvent("click_hint", "level_id", packId);
+			Singleton<Analytics>.Instance.TrackEvent("click_hint", "level_id", levelScore);
 			
 			if(!hintWordView.isActiveAndEnabled)
 				ShowHintWordView();
@@ -384,7 +383,7 @@ namespace Fillwords.Controllers
 			_board.ShowHint(false);
 			
 			// Track event
-			Singleton<Analytics>.Instance.TrackHintsAmountChanges(false, 1, "use_hint", "level_" + packId);
+			Singleton<Analytics>.Instance.TrackHintsAmountChanges(false, 1, "use_hint", "level_" + levelScore);
 		}
 
 		public void ShowHintWordView(bool animated = true)

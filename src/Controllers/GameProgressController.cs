@@ -146,7 +146,7 @@ namespace Fillwords.Controllers
 									() =>
 									{
 										congratsText.gameObject.SetActive(false);
-										packProgressView.SwitchToSimleView(0.5f);
+										packProgressView.SwitchToSimpleView(0.5f);
 										_packProgressViewRectTransform.DOScale(packProgressViewTopScale, 0.5f);
                                         _packProgressViewRectTransform.DOAnchorPosY(packProgressViewTopYOffset, 0.5f)
                                             .OnComplete(() =>

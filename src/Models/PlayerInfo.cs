@@ -8,7 +8,7 @@ namespace Fillwords.Models
 	/// </summary>
 	public class PlayerInfo
 	{
-		private const char Delimeter = ' ';
+		private const char Delimiter = ' ';
 		
 		public string id;
 		public int score = 0;
@@ -27,7 +27,7 @@ namespace Fillwords.Models
 		{
 			try
 			{
-				var values = description.Split(Delimeter);
+				var values = description.Split(Delimiter);
 				id = values[0];
 				score = int.Parse(values[1]);
 				isBot = bool.Parse(values[2]);
@@ -55,11 +55,11 @@ namespace Fillwords.Models
 		{
 			return new StringBuilder()
 				.Append(id)
-				.Append(Delimeter)
+				.Append(Delimiter)
 				.Append(score)
-				.Append(Delimeter)
+				.Append(Delimiter)
 				.Append(isBot)
-				.Append(Delimeter)
+				.Append(Delimiter)
 				.Append(speed)
 				.ToString();
 		}

@@ -76,11 +76,11 @@ namespace Fillwords.Views
             }
 
             List<int> botsIDs = new List<int>();
-            int[] botsIn7packs = new int[Singleton<PacksInfo>.Instance.PacksCount];
+            int[] botsCountInPacks = new int[Singleton<PacksInfo>.Instance.PacksCount];
             for (int i = 0; i < botsPlayerInfo.Count; i++)
             {
                 botsIDs.Add(int.Parse(botsPlayerInfo[i].id));
-                botsIn7packs[Singleton<PacksInfo>.Instance.ScoreToLevelInfo(botsPlayerInfo[i].score).x]++;
+                botsCountInPacks[Singleton<PacksInfo>.Instance.ScoreToLevelInfo(botsPlayerInfo[i].score).x]++;
             }
 
             while(botsPlayerInfo.Count < Consts.MaxBotsCount)
@@ -104,9 +104,9 @@ namespace Fillwords.Views
                 {
                     levelInfo.x = Random.Range(0, Singleton<PacksInfo>.Instance.PacksCount - 3);
                     levelInfo.y = Random.Range(0, Singleton<PacksInfo>.Instance.packLevelsCount[levelInfo.x]);
-                    check = botsIn7packs[levelInfo.x] >= 1;
+                    check = botsCountInPacks[levelInfo.x] >= 1;
                 }
-                botsIn7packs[levelInfo.x]++;
+                botsCountInPacks[levelInfo.x]++;
 
                 playerInfo.score = Singleton<PacksInfo>.Instance.LevelInfoToScore(levelInfo);
 
@@ -152,9 +152,9 @@ namespace Fillwords.Views
             }
 
             int lastPackId = PlayerSettings.Instance.UnlockedPackId;
-            int lastLEvelId = PlayerSettings.Instance.UnlockedLevelId(lastPackId);
+            int lastLevelId = PlayerSettings.Instance.UnlockedLevelId(lastPackId);
 
-            playersInfoList.Insert(0, new PlayerInfo(string.Empty, Singleton<PacksInfo>.Instance.LevelInfoToScore(new IntVector2(lastPackId, lastLEvelId)), false, 100));
+            playersInfoList.Insert(0, new PlayerInfo(string.Empty, Singleton<PacksInfo>.Instance.LevelInfoToScore(new IntVector2(lastPackId, lastLevelId)), false, 100));
 
             UpdatePlayersInfoViews(playersInfoList);
         }

@@ -16,7 +16,7 @@ namespace Fillwords.Controllers.Dialogs
         private CanvasGroup _contentCanvasGroup;
         private RectTransform _contentRectTransform;
 
-        private float _hideYOffet;
+        private float _hideYOffset;
 
         void Awake()
         {
@@ -26,7 +26,7 @@ namespace Fillwords.Controllers.Dialogs
 
             // Start position far enough below the centre to be off screen; with a 400 high panel
             // the offset is -1400.
-            _hideYOffet = -1200 - _contentRectTransform.sizeDelta.y/2f;
+            _hideYOffset = -1200 - _contentRectTransform.sizeDelta.y/2f;
         }
 
         public virtual void ShowDialog()
@@ -37,7 +37,7 @@ namespace Fillwords.Controllers.Dialogs
             _backgroundImage.DOFade(0.5f, 0.5f);
             _contentCanvasGroup.DOFade(1f, 0.5f).SetEase(Ease.OutQuint);
 
-            _contentRectTransform.anchoredPosition = new Vector2(0, _hideYOffet);
+            _contentRectTransform.anchoredPosition = new Vector2(0, _hideYOffset);
             _contentRectTransform.DOAnchorPosY(0f, 0.5f).SetEase(Ease.OutCubic);
         }
 
@@ -49,7 +49,7 @@ namespace Fillwords.Controllers.Dialogs
             // animation ends and the object is destroyed.
             Fillwords.Utils.Singleton<DialogsManager>.Instance.OnDialogClose(this);
 
-            _contentRectTransform.DOAnchorPosY(_hideYOffet, 0.3f);
+            _contentRectTransform.DOAnchorPosY(_hideYOffset, 0.3f);
             _contentCanvasGroup.DOFade(0f, 0.3f);
             _backgroundImage.DOFade(0f, 0.3f).OnComplete(() => {
                 Destroy(this.gameObject);

@@ -26,8 +26,8 @@ namespace Fillwords.Models.Server
         public override void SendRequest(Action onComplete)
         {
             // Endpoint is "oauth/" followed by the network's string value.
-            var method = string.Format("oauth/{0}", _socialNetwork.StringValue());
-            Singleton<ServerRequestManager>.Instance.DoRequest(method, "GET",
+            var action = string.Format("oauth/{0}", _socialNetwork.StringValue());
+            Singleton<ServerRequestManager>.Instance.DoRequest(action, "GET",
                                                                new Dictionary<string, string>
                                                                {
                                                                    {"token", _token}

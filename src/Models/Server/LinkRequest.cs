@@ -26,8 +26,8 @@ namespace Fillwords.Models.Server
         public override void SendRequest(Action onComplete)
         {
             // Endpoint is "link/" followed by the network's string value.
-            var method = string.Format("link/{0}", _socialNetwork.StringValue());
-            Singleton<ServerRequestManager>.Instance.DoRequest(method, "POST",
+            var action = string.Format("link/{0}", _socialNetwork.StringValue());
+            Singleton<ServerRequestManager>.Instance.DoRequest(action, "POST",
                                                                new Dictionary<string, string>
                                                                {
                                                                    {"scode", PlayerSettings.Instance.SessionCode},

@@ -48,7 +48,7 @@ namespace Fillwords.Views.Packs
             fullViewCanvasGroup.DOFade(1f, duration);
         }
 
-        public void SwitchToSimleView(float duration)
+        public void SwitchToSimpleView(float duration)
         {
             fullViewCanvasGroup.DOFade(0f, duration).OnComplete(() => fullViewCanvasGroup.gameObject.SetActive(false));
         }
