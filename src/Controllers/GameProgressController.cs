@@ -46,15 +46,14 @@ namespace Fillwords.Controllers
 		{
 			packProgressView.SpawnColorSparks(finalDialog);
 			// The resting scale, not the current one, which a pulse still running has enlarged.
-			var packProgressViewScale = _packIconScale;
-			packProgressView.packIconBackgroundImage.transform.DOScale(packProgressViewScale*1.3f,
+			packProgressView.packIconBackgroundImage.transform.DOScale(_packIconScale*1.3f,
 				directAnimationDuration).OnComplete(
 				() =>
 				{
 					if (onMiddleAnimation != null)
 						onMiddleAnimation();
 					
-					packProgressView.packIconBackgroundImage.transform.DOScale(packProgressViewScale,
+					packProgressView.packIconBackgroundImage.transform.DOScale(_packIconScale,
 						backAnimationDuration);
 				});
 		}

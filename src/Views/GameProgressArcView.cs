@@ -41,7 +41,7 @@ namespace Fillwords.Views
 
             for (int i = 0; i < _packsInfo.PacksCount; i++)
             {
-                RectTransform packLogoTransform = (Instantiate(packLogoPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<RectTransform>();
+                RectTransform packLogoTransform = Instantiate(packLogoPrefab, Vector3.zero, Quaternion.identity).GetComponent<RectTransform>();
                 packLogoTransform.transform.SetParent(transform, false);
                 packLogoTransform.transform.SetAsFirstSibling();
                 packLogoTransform.gameObject.SetActive(false);
@@ -50,7 +50,7 @@ namespace Fillwords.Views
                 _packLogos[i] = packLogoTransform;
             }
 
-            RectTransform templatePackLogoTransform = (Instantiate(packLogoPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<RectTransform>();
+            RectTransform templatePackLogoTransform = Instantiate(packLogoPrefab, Vector3.zero, Quaternion.identity).GetComponent<RectTransform>();
             templatePackLogoTransform.transform.SetParent(transform, false);
             templatePackLogoTransform.transform.SetAsFirstSibling();
             templatePackLogoTransform.gameObject.SetActive(false);
@@ -171,7 +171,7 @@ namespace Fillwords.Views
             for (int i = 0; i < playerInfos.Count; i++)
             {
                 PlayerInfo playerInfo = playerInfos[i];
-                RectTransform playerProfilePinViewRect = (Instantiate(playerProfilePinViewPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<RectTransform>();
+                RectTransform playerProfilePinViewRect = Instantiate(playerProfilePinViewPrefab, Vector3.zero, Quaternion.identity).GetComponent<RectTransform>();
                 playerProfilePinViewRect.transform.SetParent(transform, false);
                 playerProfilePinViewRect.transform.SetAsFirstSibling();
                 playerProfilePinViewRect.gameObject.SetActive(false);

@@ -51,20 +51,17 @@ namespace Fillwords.Controllers.Dialogs
 
         public StoreDialogController ShowStoreDialog()
         {
-            StoreDialogController storeDialogController = (StoreDialogController)ShowDialog(StoreDialogPrefab);
-            return storeDialogController;
+            return (StoreDialogController)ShowDialog(StoreDialogPrefab);
         }
 
         public SaleDialogController ShowSaleDialog()
         {
-            SaleDialogController saleDialogController = (SaleDialogController)ShowDialog(SaleDialogPrefab);
-            return saleDialogController;
+            return (SaleDialogController)ShowDialog(SaleDialogPrefab);
         }
 
         public RateAppDialogController ShowRateAppDialog()
         {
-            RateAppDialogController rateAppDialogController = (RateAppDialogController)ShowDialog(RateAppDialogPrefab);
-            return rateAppDialogController;
+            return (RateAppDialogController)ShowDialog(RateAppDialogPrefab);
         }
 
         public ReceiveHintsDialogController ShowReceiveHintsDialog(int hintsAmount, Action onCloseDelegate = null)
@@ -83,14 +80,12 @@ namespace Fillwords.Controllers.Dialogs
 
         public BaseDialogController ShowDailyLevelTutorialDialog()
         {
-            BaseDialogController dailyLevelTutorialDialogController = ShowDialog(DailyLevelTutorialDialogPrefab);
-            return dailyLevelTutorialDialogController;
+            return ShowDialog(DailyLevelTutorialDialogPrefab);
         }
 
         public SettingsDialogController ShowSettingsDialog()
         {
-            SettingsDialogController settingsDialogController = (SettingsDialogController)ShowDialog(SettingsDialogPrefab);
-            return settingsDialogController;
+            return (SettingsDialogController)ShowDialog(SettingsDialogPrefab);
         }
 
         public SelectLanguageDialogController ShowSelectLanguageDialog(Action<string> onLanguageSelectDelegate)
@@ -104,7 +99,7 @@ namespace Fillwords.Controllers.Dialogs
         {
             // Parenting with worldPositionStays false keeps the prefab's local layout under the
             // manager's canvas.
-            BaseDialogController dialogController = ((GameObject)Instantiate(dialogPrefab, Vector3.zero, Quaternion.identity)).GetComponent<BaseDialogController>();
+            BaseDialogController dialogController = Instantiate(dialogPrefab, Vector3.zero, Quaternion.identity).GetComponent<BaseDialogController>();
             dialogController.transform.SetParent(this.transform, false);
             // The dialog is animated in before it is added to the stack, so the stack only ever
             // holds dialogs that are already shown.

@@ -32,8 +32,7 @@ namespace Fillwords.Models.Board
 				InstantiateCharacterCell();
 			}
 
-			var characterCell = _characterCellsPool.Pop();
-			return characterCell;
+			return _characterCellsPool.Pop();
 		}
 		
 		/// <summary>

@@ -78,7 +78,7 @@ namespace Fillwords.Views.Hints
 
         private void InstantiateHintCharacterView()
         {
-            HintCharacterView hintCharacterView = (Instantiate(characterHintViewPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<HintCharacterView>();
+            HintCharacterView hintCharacterView = Instantiate(characterHintViewPrefab, Vector3.zero, Quaternion.identity).GetComponent<HintCharacterView>();
             hintCharacterView.transform.SetParent(transform, false);
             hintCharacterView.gameObject.SetActive(false);
             _hintCharactersPool.Add(hintCharacterView);
